@@ -9,6 +9,10 @@ namespace Cynevik {
         /// </summary>
         public const int MUSIC_GAMEPLAY = 0;
         public const int MUSIC_SUGAR_RUSH = 1;
+        /// <summary>
+        /// Matches no channel, so a crossfade to it fades every track out.
+        /// </summary>
+        public const int MUSIC_NONE = -1;
 
         Audio audio;
         AudioClipCatalog catalog;

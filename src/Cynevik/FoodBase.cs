@@ -43,7 +43,7 @@ namespace Cynevik
         foreach (Destroyer d in destroyers) {
           if (d.trigger == Destroyer.Trigger.ItemExpired) {
             expireDestroyer = d;
-          } else if (d.trigger == Destroyer.Trigger.FoodCollected) {
+          } else if (d.trigger == Destroyer.Trigger.ItemPickedUp) {
             pickupDestroyer = d;
           }
         }

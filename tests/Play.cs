@@ -1,0 +1,60 @@
+using System.Linq;
+using Cynevik;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+	/// <summary>
+	/// Starts the example's build list and drives it with the example's steps.
+	/// </summary>
+	static class Play
+	{
+		public static void Start(bool gizmos = false) { Levels.Start(gizmos); }
+
+		public static void Run(params string[] steps) { Program.Run(steps); }
+
+		public static void Gameplay()
+		{
+			Start();
+			Run("wait 0.1", "click start");
+			Assert.Equal("Gameplay", Application.loadedLevelName);
+		}
+
+		public static void Frames(int count)
+		{
+			for (int i = 0; i < count; i++) { Engine.Step(); }
+		}
+
+		public static T Tagged<T>(string tag) { return GameObject.FindWithTag(tag).GetComponent<T>(); }
+
+		public static T Find<T>() where T : Component
+		{
+			return Engine.objects.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c);
+		}
+
+		public static GameManager Manager => Tagged<GameManager>(Tags.GameManager);
+		public static DogTube Tube => Tagged<DogTube>(Tags.DogTube);
+		public static Transform Head => GameObject.FindWithTag(Tags.Player).transform;
+
+		public static bool Playing(string clip)
+		{
+			return Services.audio.GetComponents<AudioSource>().Any(s => s.isPlaying && s.clip.name == clip);
+		}
+
+		/// <summary>
+		/// Steps until the condition holds, at most the given seconds.
+		/// </summary>
+		public static bool Until(System.Func<bool> condition, float seconds)
+		{
+			for (int i = 0; i < seconds * 60; i++) {
+				if (condition()) { return true; }
+				Engine.Step();
+			}
+			return condition();
+		}
+	}
+}
