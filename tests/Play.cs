@@ -24,6 +24,17 @@ namespace Tests
 			Assert.Equal("Gameplay", Application.loadedLevelName);
 		}
 
+		/// <summary>
+		/// Throws one of this food into the head's path and the rest of it aside.
+		/// </summary>
+		public static void ThrowOneAhead(GameObject food)
+		{
+			Manager.foodPrefabs = new[] { food };
+			Manager.foodSpawnBounds = new Rect(0, 0, 0.01f, 0.01f);
+			Assert.True(Until(() => Manager.items.Sum(i => i.Count) == 1, 1));
+			Manager.foodSpawnBounds = new Rect(20, -20, 5, 5);
+		}
+
 		public static void Frames(int count)
 		{
 			for (int i = 0; i < count; i++) { Engine.Step(); }
