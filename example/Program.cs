@@ -100,16 +100,20 @@ namespace Example
 		public static string Status()
 		{
 			var head = GameObject.FindWithTag(Tags.Player);
-			var counter = Engine.objects.Select(g => g.GetComponent<LengthCounterBase>()).FirstOrDefault(c => c);
 			var manager = GameObject.FindWithTag(Tags.GameManager)?.GetComponent<GameManager>();
-			var announcer = GameObject.FindWithTag(Tags.Announcer)?.GetComponent<Image>();
+			var flyer = Find<SplinePath>();
 			var audio = Services.audio;
 			var sounds = audio.GetComponents<AudioSource>().Where(s => s.isPlaying && !s.loop).Select(s => s.clip.name);
 			var music = audio.musicChannels.Select(m => (m.isPlaying ? "" : "-") + m.volume.ToString("F2"));
 			string status = string.Format("[{0:F2}s] {1} scale {2}", Time.time, Application.loadedLevelName, Time.timeScale);
 			if (head != null) {
-				status += string.Format(" | head {0} | {1} | donuts {2} ice creams {3} | announcer {4}", head.transform.position,
-					counter.GetComponent<Text>().text, manager.donuts.Count, manager.iceCreams.Count, announcer.enabled ? "shown" : "hidden");
+				int depth = manager.iceCreams.Count(i => i.GetComponent<Renderer>().sharedMaterial.GetInt("_ZWrite") == 1);
+				status += string.Format(" | head {0} | {1} | donuts {2} ice creams {3} ({4} writing depth) | announcer {5}",
+					head.transform.position, Find<LengthCounterBase>().GetComponent<Text>().text, manager.donuts.Count,
+					manager.iceCreams.Count, depth, GameObject.FindWithTag(Tags.Announcer).GetComponent<Image>().enabled ? "shown" : "hidden");
+			}
+			if (flyer != null) {
+				status += " | flyer " + flyer.transform.position;
 			}
 			status += " | sounds [" + string.Join(" ", sounds) + "] music [" + string.Join(" ", music) + "]";
 			if (Engine.gizmos) {
@@ -117,6 +121,11 @@ namespace Example
 				Engine.shapes = Engine.labels = 0;
 			}
 			return status;
+		}
+
+		public static T Find<T>() where T : Component
+		{
+			return Engine.objects.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c);
 		}
 	}
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using Cynevik;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -77,7 +78,7 @@ namespace Tests
 			Assert.Equal(Tagged<TerrainBase>(Tags.Terrain).GetHeight(Head.position), Head.position.y, 3);
 			var tube = Tube.GetComponent<TubeRenderer>();
 			Assert.Equal(Tube.dogHeadModel.position.x, tube.points[0].x, 1);
-			var rear = Find<DogRearBase>().transform;
+			var rear = Program.Find<DogRearBase>().transform;
 			Assert.True(Vector3.Distance(Tube.tubeEndPosition, rear.position) < 0.2f);
 		}
 
@@ -93,7 +94,7 @@ namespace Tests
 			Assert.True(Until(() => Tube.extending, 4));
 			Run("wait 1");
 			Assert.Equal(1.83f, Tube.dogLengthMeters, 2);
-			string counter = Find<LengthCounterBase>().GetComponent<Text>().text;
+			string counter = Program.Find<LengthCounterBase>().GetComponent<Text>().text;
 			Assert.EndsWith(" meters", counter);
 			Assert.Equal(1.83f, float.Parse(counter.Split(' ')[0]), 1);
 		}
@@ -211,7 +212,7 @@ namespace Tests
 		public void SplinePathPassesItsNodesAndLoopsInTime()
 		{
 			Start();
-			var spline = Find<SplinePath>();
+			var spline = Program.Find<SplinePath>();
 			Frames(160);
 			Assert.True(Vector3.Distance(spline.path[1].position, spline.transform.position) < 0.05f);
 			Frames(480);

@@ -42,11 +42,6 @@ namespace Tests
 
 		public static T Tagged<T>(string tag) { return GameObject.FindWithTag(tag).GetComponent<T>(); }
 
-		public static T Find<T>() where T : Component
-		{
-			return Engine.objects.Select(g => g.GetComponent<T>()).FirstOrDefault(c => c);
-		}
-
 		public static GameManager Manager => Tagged<GameManager>(Tags.GameManager);
 		public static DogTube Tube => Tagged<DogTube>(Tags.DogTube);
 		public static Transform Head => GameObject.FindWithTag(Tags.Player).transform;

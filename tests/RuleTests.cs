@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Cynevik;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -188,7 +189,7 @@ namespace Tests
 		{
 			Gameplay();
 			Manager.foodSpawnBounds = Aside;
-			var counter = Find<LengthCounterBase>();
+			var counter = Program.Find<LengthCounterBase>();
 			var text = counter.GetComponent<Text>();
 			text.text = "x";
 			Run("wait 1");

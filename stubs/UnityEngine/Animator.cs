@@ -93,7 +93,6 @@ namespace UnityEngine
 			floats[id] = Mathf.SmoothDamp(GetFloat(id), value, ref velocity, dampTime, Mathf.Infinity, deltaTime);
 			velocities[id] = velocity;
 		}
-		public int GetInteger(int id) { return ints.TryGetValue(id, out int v) ? v : 0; }
 		public void SetInteger(int id, int value) { ints[id] = value; }
 		public void SetTrigger(int id) { triggers.Add(id); }
 

@@ -119,8 +119,6 @@ namespace UnityEngine
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
 
-		public int vertexCount => vertices.Length;
-
 		public void MarkDynamic() { }
 	}
 

@@ -43,9 +43,7 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public Transform transform { get; }
 		public GameObject gameObject => this;
-		public bool activeSelf => active;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
