@@ -126,10 +126,7 @@ namespace Tests
 		{
 			Gameplay();
 			Frames(1);
-			Manager.foodSpawnBounds = new Rect(20, -20, 5, 5);
-			Manager.SpawnFood(Manager.iceCreamPrefab, 3);
-			Manager.SpawnFood(Manager.donutPrefab, 3);
-			Transform iceCream = Manager.iceCreams.Last(), donut = Manager.donuts.Last();
+			Transform iceCream = ThrowAside(Manager.iceCreamPrefab, 3), donut = ThrowAside(Manager.donutPrefab, 3);
 			Run("wait 4");
 			Assert.True(iceCream.GetComponent<Renderer>().material.color.a < 1);
 			Assert.NotEqual(Vector3.one, donut.localScale);

@@ -13,6 +13,11 @@ namespace Tests
 	/// </summary>
 	static class Play
 	{
+		/// <summary>
+		/// Spawn bounds out of the head's way.
+		/// </summary>
+		public static readonly Rect Aside = new Rect(20, -20, 5, 5);
+
 		public static void Start(bool gizmos = false) { Levels.Start(gizmos); }
 
 		public static void Run(params string[] steps) { Program.Run(steps); }
@@ -32,7 +37,17 @@ namespace Tests
 			Manager.foodPrefabs = new[] { food };
 			Manager.foodSpawnBounds = new Rect(0, 0, 0.01f, 0.01f);
 			Assert.True(Until(() => Manager.items.Sum(i => i.Count) == 1, 1));
-			Manager.foodSpawnBounds = new Rect(20, -20, 5, 5);
+			Manager.foodSpawnBounds = Aside;
+		}
+
+		/// <summary>
+		/// Throws one food out of the head's way and gives it back.
+		/// </summary>
+		public static Transform ThrowAside(GameObject food, float lifetime)
+		{
+			Manager.foodSpawnBounds = Aside;
+			Manager.SpawnFood(food, lifetime);
+			return (food.CompareTag(Tags.Donut) ? Manager.donuts : Manager.iceCreams).Last();
 		}
 
 		public static void Frames(int count)

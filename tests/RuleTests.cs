@@ -14,8 +14,6 @@ namespace Tests
 	/// </summary>
 	public class RuleTests
 	{
-		static readonly Rect Aside = new Rect(20, -20, 5, 5);
-
 		[Fact]
 		public void TubeGrowsTenPointsATubePointAndHitsItsBodyOnlyPastTheNeck()
 		{
@@ -84,9 +82,7 @@ namespace Tests
 		{
 			Gameplay();
 			Frames(1);
-			Manager.foodSpawnBounds = Aside;
-			Manager.SpawnFood(Manager.iceCreamPrefab, 2.5f);
-			var food = Manager.iceCreams.Last();
+			var food = ThrowAside(Manager.iceCreamPrefab, 2.5f);
 			Run("wait 1.6");
 			Head.GetComponent<DogHeadBase>().StartEating(food);
 			Run("wait 2");
@@ -154,9 +150,7 @@ namespace Tests
 		{
 			Gameplay();
 			Frames(1);
-			Manager.foodSpawnBounds = Aside;
-			Manager.SpawnFood(Manager.donutPrefab, 20);
-			var food = Manager.donuts.Last();
+			var food = ThrowAside(Manager.donutPrefab, 20);
 			var head = Head.GetComponent<DogHeadBase>();
 			var animator = Head.GetComponent<Animator>();
 			head.StartEating(food);
@@ -172,9 +166,7 @@ namespace Tests
 		{
 			Gameplay();
 			Frames(1);
-			Manager.foodSpawnBounds = Aside;
-			Manager.SpawnFood(Manager.donutPrefab, 3);
-			var food = Manager.donuts.Last();
+			var food = ThrowAside(Manager.donutPrefab, 3);
 			Run("wait 3.8");
 			Vector3 scale = food.localScale;
 			Assert.NotEqual(Vector3.one, scale);
