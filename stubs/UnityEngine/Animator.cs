@@ -153,8 +153,7 @@ namespace UnityEngine
 			}
 			(deltaPosition, deltaRotation) = motion;
 			// A behaviour with OnAnimatorMove takes over the root motion.
-			var mover = gameObject.components.OfType<MonoBehaviour>().FirstOrDefault(b => Engine.Has(b, "OnAnimatorMove"));
-			if (mover != null) {
+			if (gameObject.components.OfType<MonoBehaviour>().Any(b => Engine.Has(b, "OnAnimatorMove"))) {
 				gameObject.SendMessage("OnAnimatorMove");
 			} else {
 				transform.position += deltaPosition;
