@@ -9,18 +9,19 @@ namespace UnityEngine
 	{
 		public bool isTrigger;
 
-		internal float worldRadius {
-			get {
-				var s = transform.lossyScale;
-				float scale = Mathf.Max(Mathf.Max(System.Math.Abs(s.x), System.Math.Abs(s.y)), System.Math.Abs(s.z));
-				return this is SphereCollider sphere ? sphere.radius * scale : 0;
-			}
-		}
+		internal virtual float worldRadius => 0;
 	}
 
 	public class SphereCollider : Collider
 	{
 		public float radius = 0.5f;
+
+		internal override float worldRadius {
+			get {
+				var s = transform.lossyScale;
+				return radius * Mathf.Max(Mathf.Max(System.Math.Abs(s.x), System.Math.Abs(s.y)), System.Math.Abs(s.z));
+			}
+		}
 	}
 
 	public class Rigidbody : Component { }
