@@ -103,10 +103,14 @@ namespace Tests
 		public void IceCreamStartsASugarRushAndItEnds()
 		{
 			Gameplay();
-			Manager.levelBounds = new Rect(-500, -500, 1000, 1000);
-			ThrowOneAhead(Manager.iceCreamPrefab);
 			var move = Head.GetComponent<MoveHead>();
 			var announcer = Tagged<Image>(Tags.Announcer);
+			Tagged<Announcer>(Tags.Announcer).Display(move.sugarRushSprite);
+			Frames(2);
+			Assert.True(announcer.enabled);
+			Assert.Same(move.sugarRushSprite, announcer.sprite);
+			Manager.levelBounds = new Rect(-500, -500, 1000, 1000);
+			ThrowOneAhead(Manager.iceCreamPrefab);
 			Assert.True(Until(() => move.run > 0, 8));
 			Run("wait 1.5");
 			Assert.True(announcer.enabled);
@@ -116,7 +120,13 @@ namespace Tests
 			Assert.True(Manager.donuts.Count >= 8);
 			Run("wait 1");
 			Assert.False(announcer.enabled);
-			Assert.True(Until(() => move.run < 0.01f, 9));
+			move.MaybeStartSugarRush(Tags.IceCream);
+			Frames(1);
+			Assert.Equal(1, move.run);
+			Run("wait 8.6");
+			Assert.Equal(1, move.run);
+			Assert.Equal(0, Services.audio.musicChannels[0].volume);
+			Assert.True(Until(() => move.run < 0.01f, 3));
 			Run("wait 1.1");
 			Assert.Equal(0.4f, Services.audio.musicChannels[0].volume);
 		}

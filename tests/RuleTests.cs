@@ -162,18 +162,18 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AbortedOscillationKeepsTheFood()
+		public void FoodEatenWhileOscillatingStaysTrackedAndReturnsToItsSize()
 		{
 			Gameplay();
 			Frames(1);
 			var food = ThrowAside(Manager.donutPrefab, 3);
 			Run("wait 3.8");
-			Vector3 scale = food.localScale;
-			Assert.NotEqual(Vector3.one, scale);
-			food.GetComponent<OscillationDestroyer>().AbortDestroying();
+			Assert.NotEqual(Vector3.one, food.localScale);
+			Head.GetComponent<DogHeadBase>().StartEating(food);
 			Run("wait 2");
 			Assert.True(food != null);
-			Assert.Equal(scale, food.localScale);
+			Assert.Contains(food, Manager.donuts);
+			Assert.Equal(1, food.localScale.x, 1);
 		}
 
 		[Fact]

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Cynevik {
     /// <summary>
-    /// Image is fetched with GetComponent in Start, so this object also needs an Image;
+    /// Image is fetched with GetComponent in Awake, so this object also needs an Image;
     /// RequireComponent only guarantees the Animator.
     /// </summary>
     [RequireComponent(typeof(Animator))]
@@ -17,7 +17,7 @@ namespace Cynevik {
 
         bool setTrigger;
 
-        void Start()
+        void Awake()
         {
             animator = GetComponent<Animator>();
             image = GetComponent<Image>();

@@ -118,7 +118,10 @@ namespace Cynevik
 			yield return new WaitForSeconds(lifetime - expireDestroyer.duration);
 			if (!beingEaten) {
 				yield return expireDestroyer.StartDestroying();
-				gameManager.NotifyFoodDestroyed(tf);
+				// An abort comes only while the food is being eaten, and it is untracked when eaten.
+				if (!beingEaten) {
+					gameManager.NotifyFoodDestroyed(tf);
+				}
 			}
 		}
 

@@ -22,6 +22,7 @@ namespace Cynevik {
 	private Announcer announcer;
 
 	private float _run;
+	private Coroutine sugarRush;
 
 //mobile
 	public bool mobileLeftButtonDown { get; set; }
@@ -62,7 +63,11 @@ namespace Cynevik {
 		gameManager.audioPlayer.PlayMusic(1); // set to music2
 		gameManager.audioPlayer.CrossfadeMusic(1, 1f);
 		announcer.Display(sugarRushSprite);
-		StartCoroutine(SugarRush());
+		// A new ice cream restarts the running rush instead of running a second one.
+		if (sugarRush != null) {
+		    StopCoroutine(sugarRush);
+		}
+		sugarRush = StartCoroutine(SugarRush());
 	    }
 	}
 
@@ -75,15 +80,15 @@ namespace Cynevik {
 	    }
 	    
 	    AnimationCurve easeStart = 
-		AnimationCurve.EaseInOut(0,0,1,1);
+		AnimationCurve.EaseInOut(0,_run,1,1);
 	    // Eases from 1 at 9 s down to 0 at 10 s; at 9.5 s it gives 0.5.
 	    AnimationCurve easeEnd = 
 		AnimationCurve.EaseInOut(SUGAR_RUSH_LENGTH - 1, 1, 
 					 SUGAR_RUSH_LENGTH, 0);
 	    float time = 0f;
 	    while (time < SUGAR_RUSH_LENGTH) {
-		// Run ramps from 0 to 1 over the first second, holds at 1, then ramps back to 0 over the
-		// last second.
+		// Run ramps from its current value to 1 over the first second, holds at 1, then ramps back
+		// to 0 over the last second.
 		if (time < 1f) { // gradual increase to full run
 		    _run = easeStart.Evaluate(time);
 		} else if (time > 9f) {

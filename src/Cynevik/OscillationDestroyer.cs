@@ -53,7 +53,7 @@ namespace Cynevik {
 	    float delta = Time.time - abortTime;
 	    if (aborted && delta < ABORT_DURATION) {
 		float lerp = delta / ABORT_DURATION;
-		tf.localScale = Vector3.Lerp(originalScale * s, tf.localScale, lerp);
+		tf.localScale = Vector3.Lerp(originalScale * s, originalScale, lerp);
 	    }
 
 	    // Scale is set in LateUpdate so it lands after animation has run this frame.
