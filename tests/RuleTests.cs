@@ -173,7 +173,7 @@ namespace Tests
 			Run("wait 2");
 			Assert.True(food != null);
 			Assert.Contains(food, Manager.donuts);
-			Assert.Equal(1, food.localScale.x, 1);
+			Assert.Equal(Vector3.one, food.localScale);
 		}
 
 		[Fact]

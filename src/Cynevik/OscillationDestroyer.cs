@@ -51,7 +51,8 @@ namespace Cynevik {
 
 	private void LateUpdate() {
 	    float delta = Time.time - abortTime;
-	    if (aborted && delta < ABORT_DURATION) {
+	    // One frame past the window is blended too: Lerp clamps, so it lands on the original scale.
+	    if (aborted && delta < ABORT_DURATION + Time.deltaTime) {
 		float lerp = delta / ABORT_DURATION;
 		tf.localScale = Vector3.Lerp(originalScale * s, originalScale, lerp);
 	    }
