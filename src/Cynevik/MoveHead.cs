@@ -59,9 +59,9 @@ namespace Cynevik {
 
 	public void MaybeStartSugarRush(string itemTag) {
 	    if (itemTag == "IceCream") {
-		gameManager.audioPlayer.StopMusic(1); // reset duration
-		gameManager.audioPlayer.PlayMusic(1); // set to music2
-		gameManager.audioPlayer.CrossfadeMusic(1, 1f);
+		gameManager.audioPlayer.StopMusic(AudioPlayer.MUSIC_SUGAR_RUSH); // reset duration
+		gameManager.audioPlayer.PlayMusic(AudioPlayer.MUSIC_SUGAR_RUSH); // set to music2
+		gameManager.audioPlayer.CrossfadeMusic(AudioPlayer.MUSIC_SUGAR_RUSH, 1f);
 		announcer.Display(sugarRushSprite);
 		// A new ice cream restarts the running rush instead of running a second one.
 		if (sugarRush != null) {
@@ -80,18 +80,18 @@ namespace Cynevik {
 	    }
 	    
 	    AnimationCurve easeStart = 
-		AnimationCurve.EaseInOut(0,_run,1,1);
+		AnimationCurve.EaseInOut(0,_run,RUN_EASE_DURATION,1);
 	    // Eases from 1 at 9 s down to 0 at 10 s; at 9.5 s it gives 0.5.
 	    AnimationCurve easeEnd = 
-		AnimationCurve.EaseInOut(SUGAR_RUSH_LENGTH - 1, 1, 
+		AnimationCurve.EaseInOut(SUGAR_RUSH_LENGTH - RUN_EASE_DURATION, 1, 
 					 SUGAR_RUSH_LENGTH, 0);
 	    float time = 0f;
 	    while (time < SUGAR_RUSH_LENGTH) {
 		// Run ramps from its current value to 1 over the first second, holds at 1, then ramps back
 		// to 0 over the last second.
-		if (time < 1f) { // gradual increase to full run
+		if (time < RUN_EASE_DURATION) { // gradual increase to full run
 		    _run = easeStart.Evaluate(time);
-		} else if (time > 9f) {
+		} else if (time > SUGAR_RUSH_LENGTH - RUN_EASE_DURATION) {
 		    _run = easeEnd.Evaluate(time);
 		} else {
 		    _run = 1f;
@@ -100,7 +100,7 @@ namespace Cynevik {
 		time += Time.deltaTime;
 	    }
 
-	    gameManager.audioPlayer.CrossfadeMusic(0, 1f); // revert
+	    gameManager.audioPlayer.CrossfadeMusic(AudioPlayer.MUSIC_GAMEPLAY, 1f); // revert
 	}
 
 	private IEnumerator SpawnDonut(float wait) {
