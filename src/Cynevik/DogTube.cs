@@ -20,10 +20,7 @@ namespace Cynevik
 		const int REAR_POINT_COUNT = 10;
 		const int INITIAL_POINT_COUNT = 41;
 		const int POINTS_PER_TUBE_POINT = 10;
-		/// <summary>
-		/// Must stay equal to 1 / POINTS_PER_TUBE_POINT.
-		/// </summary>
-		const float TUBE_POINTS_PER_POINT = 0.1f; // = 1 / POINTS_PER_TUBE_POINT
+		const float TUBE_POINTS_PER_POINT = 1f / POINTS_PER_TUBE_POINT;
 		const float SWALLOW_PULSE_AMPLITUDE = 0.45f;
 		const int SWALLOW_PULSE_LENGTH = 2;
 
@@ -128,12 +125,10 @@ namespace Cynevik
 			tube.radiuses = new float[tubeInitialPointCount];
 
 			Vector3 initialPos = dogHeadMeshEnd.position;
-			const float speed = 0.11629632f;
-			Quaternion initialRot = Quaternion.LookRotation(Vector3.forward);
 
 			// Starts the body as a straight line running back along -Z from the head.
 			for (int i = 0; i < INITIAL_POINT_COUNT; i++) {
-				points.AddLast(initialPos - new Vector3(0, 0, i * speed));
+				points.AddLast(initialPos - new Vector3(0, 0, i * MoveHead.SPEED));
 			}
 
 			tube.ForceUpdate();
@@ -338,7 +333,7 @@ namespace Cynevik
 			if (dogHeadBase == null) {
 				dogHeadBase = dogHead.gameObject.GetComponent<DogHeadBase>();
 			}
-			bool collided = CheckCollisions((head, point) => {
+			CheckCollisions((head, point) => {
 				Gizmos.DrawLine(head, point);
 			});
 		}

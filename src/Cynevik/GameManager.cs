@@ -98,7 +98,7 @@ namespace Cynevik
       // Spins about forward by a random whole degree, then turns forward onto the terrain normal.
       Quaternion rotX = Quaternion.AngleAxis(deg, Vector3.forward);
       Quaternion rotXY = Quaternion.FromToRotation(Vector3.forward, normal);
-      GameObject foodObject = GameObject.Instantiate(foodPrefab) as GameObject;
+      GameObject foodObject = GameObject.Instantiate(foodPrefab);
       FoodBase food = foodObject.GetComponent<FoodBase>();
       food.Init(
         this,
