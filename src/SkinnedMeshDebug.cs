@@ -18,7 +18,6 @@ public class SkinnedMeshDebug : MonoBehaviour
 			Vector3 vertex = mesh.vertices[i];
 			Vector3 normal = mesh.normals[i];
 
-			Color c = Color.green;
 			Debug.DrawRay(vertex, normal);
 		}
 	}
@@ -38,7 +37,6 @@ public class SkinnedMeshDebug : MonoBehaviour
 		StringBuilder sb = new StringBuilder();
 		for (int i = 0; i < mesh.vertexCount; i++) {
 			Vector3 vertex = mesh.vertices[i];
-			Vector3 normal = mesh.normals[i];
 
 			Vector3 point = Camera.main.WorldToScreenPoint(vertex);
 
